@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using System.Windows.Forms;
 
@@ -70,7 +71,11 @@ namespace OAuth2
             // instance before starting a new flow.
             m_oauth2 = oauth2;
 
-            Process.Start(url);
+            // Mono's shell-execute on Unix finds xdg-open but never runs it, so it is run directly.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", url);
+            else
+                Process.Start(url);
             // Monitor waits for the flow to finish. State 3 is the granted state, as in
             // oauth2_OnTaskCompleted, and only then is the token saved.
             if (m_oauth2.Monitor())

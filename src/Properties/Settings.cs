@@ -1,0 +1,16 @@
+using System.Configuration;
+
+namespace AltaRo.Properties
+{
+    internal sealed class Settings : ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        [UserScopedSetting]
+        public string AccessToken
+        {
+            get { return (string)this["AccessToken"]; }
+            set { this["AccessToken"] = value; }
+        }
+    }
+}
