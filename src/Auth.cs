@@ -71,7 +71,7 @@ namespace OAuth2
             // instance before starting a new flow.
             m_oauth2 = oauth2;
 
-            // Mono's shell-execute on Unix finds xdg-open but never runs it, so it is run directly.
+            // Mono's Process.Start(url) never runs xdg-open on Unix, so it is run directly.
             if (Environment.OSVersion.Platform == PlatformID.Unix)
                 Process.Start("xdg-open", url);
             else

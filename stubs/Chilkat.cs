@@ -1,5 +1,5 @@
-// Stand-in for the Chilkat library, with only the members that src/Auth.cs uses. Its unlock
-// is a licence check that is always refused; OAuth2 runs the code flow with PKCE for real.
+// Stand-in for the Chilkat library: the members src/Auth.cs uses. The unlock, a licence check,
+// is always refused; OAuth2 runs the code flow with PKCE for real.
 using System;
 using System.Collections.Specialized;
 using System.Net;
@@ -45,7 +45,7 @@ namespace Chilkat
                 m_listener.Prefixes.Add(m_redirectUri);
                 m_listener.Start();
             }
-            catch (Exception)
+            catch
             {
                 return null;
             }
@@ -67,22 +67,16 @@ namespace Chilkat
         {
             HttpListenerContext ctx = m_listener.GetContext();
             NameValueCollection q = ctx.Request.QueryString;
-            byte[] page = Encoding.UTF8.GetBytes("You may close this window.");
-            ctx.Response.OutputStream.Write(page, 0, page.Length);
-            ctx.Response.Close();
+            ctx.Response.Close(Encoding.UTF8.GetBytes("You may close this window."), false);
             if (q["state"] != m_state || q["code"] == null)
             {
                 AuthFlowState = 4;
                 AccessTokenResponse = q["error"];
                 return true;
             }
-            NameValueCollection form = new NameValueCollection();
-            form["grant_type"] = "authorization_code";
-            form["code"] = q["code"];
-            form["redirect_uri"] = m_redirectUri;
-            form["client_id"] = ClientId;
-            form["client_secret"] = ClientSecret;
-            form["code_verifier"] = m_verifier;
+            NameValueCollection form = new NameValueCollection { { "grant_type", "authorization_code" },
+                { "code", q["code"] }, { "redirect_uri", m_redirectUri }, { "client_id", ClientId },
+                { "client_secret", ClientSecret }, { "code_verifier", m_verifier } };
             try
             {
                 AccessTokenResponse = Encoding.UTF8.GetString(new WebClient().UploadValues(TokenEndpoint, form));

@@ -1,10 +1,9 @@
-# Stand-in for the sign-in server app.evvetix.example: HTTPS on 127.0.0.1:443. It grants every
+# Stand-in for the sign-in server app.evvetix.example, HTTPS on 127.0.0.1:443: it grants every
 # authorization, and gives a token for a code whose PKCE verifier and client secret match.
-# Arguments: client secret, certificate, key.
 import base64, hashlib, http.server, json, secrets, ssl, sys
 from urllib.parse import parse_qsl, urlencode, urlsplit
 
-secret, cert, key = sys.argv[1:4]
+secret, cert, key = sys.argv[1:4]  # client secret, certificate, key
 challenges = {}
 
 
@@ -20,8 +19,8 @@ class Handler(http.server.BaseHTTPRequestHandler):
     def do_POST(self):
         f = dict(parse_qsl(self.rfile.read(int(self.headers['Content-Length'])).decode()))
         digest = hashlib.sha256(f.get('code_verifier', '').encode()).digest()
-        ok = f.get('client_secret') == secret and \
-            challenges.pop(f.get('code'), 0) == base64.urlsafe_b64encode(digest).rstrip(b'=').decode()
+        ok = f.get('client_secret') == secret and challenges.pop(f.get('code'), 0) == \
+            base64.urlsafe_b64encode(digest).rstrip(b'=').decode()
         self.send_response(200 if ok else 400)
         self.end_headers()
         self.wfile.write(json.dumps({'access_token': secrets.token_urlsafe(24)} if ok else {'error': 'invalid_grant'}).encode())

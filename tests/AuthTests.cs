@@ -8,7 +8,7 @@ public class AuthTests
     [Fact]
     public void DoAuthSavesANewTokenEachTime()
     {
-        // The Chilkat unlock in the constructor is always refused here, so the test begins behind it.
+        // Begins behind the Chilkat unlock in the constructor, which is always refused here.
         Auth auth = (Auth)FormatterServices.GetUninitializedObject(typeof(Auth));
         string before = Settings.Default.AccessToken;
         auth.doAuth();

@@ -4,7 +4,7 @@ namespace AltaRo.Properties
 {
     internal sealed class Settings : ApplicationSettingsBase
     {
-        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+        public static readonly Settings Default = new Settings();
 
         [UserScopedSetting]
         public string AccessToken
