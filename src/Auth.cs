@@ -62,6 +62,7 @@ namespace OAuth2
             string url = oauth2.StartAuth();
             if (url == null)
             {
+                oauth2.Dispose();
                 string errMsg = @"Authentication failed.";
                 MessageBox.Show(errMsg, "EvveTix alert");
                 return;

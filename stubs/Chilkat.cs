@@ -59,7 +59,6 @@ namespace Chilkat
             if (CodeChallenge)
                 url += "&code_challenge_method=" + CodeChallengeMethod + "&code_challenge="
                     + base64Url(SHA256.Create().ComputeHash(Encoding.ASCII.GetBytes(m_verifier)));
-            AuthFlowState = 1;
             return url;
         }
 
