@@ -63,8 +63,7 @@ namespace OAuth2
             if (url == null)
             {
                 oauth2.Dispose();
-                string errMsg = @"Authentication failed.";
-                MessageBox.Show(errMsg, "EvveTix alert");
+                MessageBox.Show("Authentication failed.", "EvveTix alert");
                 return;
             }
 
@@ -89,8 +88,7 @@ namespace OAuth2
                 }
             }
             // Reached when Monitor returns false or the flow ends in any state other than 3.
-            string errMsg1 = @"Authentication failed.";
-            MessageBox.Show(errMsg1, "EvveTix alert");
+            MessageBox.Show("Authentication failed.", "EvveTix alert");
         }
 
         void disposeOldOAuth2()
