@@ -38,7 +38,7 @@ namespace OAuth2
             {
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("Access Denied");
-                sb.AppendLine(this.m_oauth2.AccessTokenResponse);
+                sb.AppendLine(m_oauth2.AccessTokenResponse);
             }
         }
 
